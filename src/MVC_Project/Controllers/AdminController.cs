@@ -33,6 +33,7 @@ namespace MVC_Project.Controllers
             Details details = new Details();
             
             details = inter.getOnePeople(src);
+            Session["id"] = details.findP.Id;
             return View(details);
         }
         public ActionResult DetailF(string src)
@@ -43,7 +44,7 @@ namespace MVC_Project.Controllers
 
             details = inter.getOnePeopleF(src);
 
-            return RedirectToAction("Detail", "Admin", details);
+            return View("Detail", details);
         }
     
         public ActionResult update_profile()

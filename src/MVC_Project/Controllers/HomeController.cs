@@ -280,7 +280,7 @@ namespace MVC_Project.Controllers
             else
             {
                 ViewBag.link = "FindPerson_Login";
-                ViewBag.linl1 = "FindFamily_Login";
+                ViewBag.link1 = "FindFamily_Login";
             }
 
             Details d = new Details();
@@ -298,7 +298,7 @@ namespace MVC_Project.Controllers
             else
             {
                 ViewBag.link = "FindPerson_Login";
-                ViewBag.linl1 = "FindFamily_Login";
+                ViewBag.link1 = "FindFamily_Login";
             }
 
 
