@@ -25,6 +25,9 @@ public class SiteTests
         return (name, PathOf(response));
     }
 
+    static async Task<string> CheckUserName(HttpClient browser, string name) =>
+        await (await Post(browser, "/Home/check_userName", ("userName", name))).Content.ReadAsStringAsync();
+
     static Task<HttpResponseMessage> Login(HttpClient browser, string name, string password, string type = "User") =>
         Post(browser, "/Home/Login2", ("userName", name), ("password", password), ("login", type));
 
@@ -93,8 +96,8 @@ public class SiteTests
     public async Task CheckUserNameTellsTakenFromFree()
     {
         var (browser, name) = await LoggedInUser();
-        Assert.Equal("\"1\"", await (await Post(browser, "/Home/check_userName", ("userName", name))).Content.ReadAsStringAsync());
-        Assert.Equal("\"0\"", await (await Post(browser, "/Home/check_userName", ("userName", Unique("free")))).Content.ReadAsStringAsync());
+        Assert.Equal("\"1\"", await CheckUserName(browser, name));
+        Assert.Equal("\"0\"", await CheckUserName(browser, Unique("free")));
     }
 
     [Fact]
@@ -200,7 +203,7 @@ public class SiteTests
 
         var (empty, path) = await SignUp(browser, fname: "");
         Assert.EndsWith("/Home/SignUp", path);
-        Assert.Equal("\"0\"", await (await Post(browser, "/Home/check_userName", ("userName", empty))).Content.ReadAsStringAsync());
+        Assert.Equal("\"0\"", await CheckUserName(browser, empty));
 
         await Login(browser, name, "pw");
         string text = await Upload(browser, "/Home/Add_Person", ".txt");
