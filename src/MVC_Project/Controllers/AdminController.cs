@@ -14,6 +14,14 @@ namespace MVC_Project.Controllers
             inter = u;
         }
 
+        protected override void OnActionExecuting(ActionExecutingContext filterContext)
+        {
+            if (Session["type"] as string != "Admin" || Session["userName"] == null)
+            {
+                filterContext.Result = RedirectToAction("Login", "Home");
+            }
+        }
+
         public ActionResult Admin_index()
         {
             List<FindPerson> people = inter.getPeople();
@@ -65,6 +73,7 @@ namespace MVC_Project.Controllers
 
 
             inter.updateAdmin(a, adminId);
+            Session["userName"] = a.userName;
 
             return Redirect("Admin_index");
         }
