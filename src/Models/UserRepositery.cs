@@ -10,6 +10,7 @@ namespace MVC_Project.Models
         InsaniyatDBEntities2 db = new InsaniyatDBEntities2();
         public void save_User(User u)
         {
+            u.password = System.Web.Helpers.Crypto.HashPassword(u.password);
             db.Users.Add(u);
             db.SaveChanges();
         }
@@ -30,7 +31,9 @@ namespace MVC_Project.Models
             User us = new User();
             try
             {
-                us = db.Users.First(x => x.userName == u.userName && x.password == u.password);
+                us = db.Users.First(x => x.userName == u.userName);
+                if (!System.Web.Helpers.Crypto.VerifyHashedPassword(us.password, u.password ?? ""))
+                    throw new InvalidOperationException();
             }
             catch (InvalidOperationException)
             {
@@ -47,7 +50,9 @@ namespace MVC_Project.Models
             try
             {
 
-                us = db.Admins.First(x => x.userName == u.userName && x.password == u.password);
+                us = db.Admins.First(x => x.userName == u.userName);
+                if (!System.Web.Helpers.Crypto.VerifyHashedPassword(us.password, u.password ?? ""))
+                    throw new InvalidOperationException();
             }
             catch (InvalidOperationException)
             {
@@ -116,7 +121,7 @@ namespace MVC_Project.Models
             A.fname = a.fname;
             A.lname = a.lname;
             A.userName = a.userName;
-            A.password = a.password;
+            A.password = System.Web.Helpers.Crypto.HashPassword(a.password ?? "");
           
             db.SaveChanges();
            
