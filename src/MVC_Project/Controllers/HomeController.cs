@@ -153,12 +153,12 @@ namespace MVC_Project.Controllers
         [HttpPost]
         public ActionResult signup2(User u)
         {
-            if (ModelState.IsValid)
+            if (ModelState.IsValid && !insaniyat.Users.Any(x => x.userName == u.userName))
             {
                 inter.save_User(u);
 
 
-                return RedirectToAction("Login", "Home",u);
+                return RedirectToAction("Login", "Home");
             }
             return Redirect("SignUp");
         }
@@ -215,14 +215,23 @@ namespace MVC_Project.Controllers
              string s = Request["searchbytime"];
             if (s != null)
             {
-                string[] f = s.Split("T".ToCharArray());
-                string[] ds = f[0].Split("-".ToCharArray());
-                string[] dss = f[1].Split(",".ToCharArray());
-                string k = ds[1] + "/" + ds[2] + "/" + ds[0] + " " + dss[0];
-                System.DateTime vs = System.DateTime.Parse(k);
-                List<FindPerson> lo = inter.searchByTimePerson(vs);
+                try
+                {
+                    string[] f = s.Split("T".ToCharArray());
+                    string[] ds = f[0].Split("-".ToCharArray());
+                    string[] dss = f[1].Split(",".ToCharArray());
+                    string k = ds[1] + "/" + ds[2] + "/" + ds[0] + " " + dss[0];
+                    System.DateTime vs = System.DateTime.Parse(k, System.Globalization.CultureInfo.InvariantCulture);
+                    List<FindPerson> lo = inter.searchByTimePerson(vs);
 
-                return View(lo);
+                    return View(lo);
+                }
+                catch (System.IndexOutOfRangeException)
+                {
+                }
+                catch (System.FormatException)
+                {
+                }
             }
 
 
@@ -251,14 +260,23 @@ namespace MVC_Project.Controllers
             string s = Request["searchbytime"];
             if (s != null)
             {
-                string[] f = s.Split("T".ToCharArray());
-                string[] ds = f[0].Split("-".ToCharArray());
-                string[] dss = f[1].Split(",".ToCharArray());
-                string k = ds[1] + "/" + ds[2] + "/" + ds[0] + " " + dss[0];
-                System.DateTime vs = System.DateTime.Parse(k);
-                List<FindFamily> lo = inter.searchByTimeFamily(vs);
+                try
+                {
+                    string[] f = s.Split("T".ToCharArray());
+                    string[] ds = f[0].Split("-".ToCharArray());
+                    string[] dss = f[1].Split(",".ToCharArray());
+                    string k = ds[1] + "/" + ds[2] + "/" + ds[0] + " " + dss[0];
+                    System.DateTime vs = System.DateTime.Parse(k, System.Globalization.CultureInfo.InvariantCulture);
+                    List<FindFamily> lo = inter.searchByTimeFamily(vs);
 
-                return View(lo);
+                    return View(lo);
+                }
+                catch (System.IndexOutOfRangeException)
+                {
+                }
+                catch (System.FormatException)
+                {
+                }
             }
             var userr = Session["userName"];
 
@@ -321,6 +339,8 @@ namespace MVC_Project.Controllers
         public ActionResult Add_Person(FormCollection fc, HttpPostedFileBase file)
         {
             string session = Session["userName"] as string;
+            if (session == null)
+                return RedirectToAction("Login", "Home");
 
 
             FindPerson p = new FindPerson();
@@ -338,10 +358,12 @@ namespace MVC_Project.Controllers
 
             var filename = System.IO.Path.GetFileName(file.FileName);
             string extensionn = System.IO.Path.GetExtension(file.FileName);
-            if (extension.Contains(extensionn))
+            if (extension.Contains(extensionn.ToLower()))
             {
                 string name = System.IO.Path.GetFileNameWithoutExtension(filename);
                 string existingName = name + extensionn;
+                if (System.IO.File.Exists(Server.MapPath("~/images/" + existingName)))
+                    existingName = name + "_" + System.Guid.NewGuid().ToString("N") + extensionn;
                 var path = System.IO.Path.Combine(Server.MapPath("~/images"), existingName);
                 string kk = System.IO.Path.Combine("~/images/", existingName);
                 p.imageSrc = kk;
@@ -364,6 +386,8 @@ namespace MVC_Project.Controllers
         public ActionResult Add_Family(FormCollection fc, HttpPostedFileBase file)
         {
             string session = Session["userName"] as string;
+            if (session == null)
+                return RedirectToAction("Login", "Home");
             FindFamily f = new FindFamily();
             string[] extension = { ".Jpg", ".png", ".jpg", ".jpeg" };
             
@@ -379,10 +403,12 @@ namespace MVC_Project.Controllers
 
 var filename = System.IO.Path.GetFileName(file.FileName);
             string extensionn = System.IO.Path.GetExtension(file.FileName);
-            if (extension.Contains(extensionn))
+            if (extension.Contains(extensionn.ToLower()))
             {
                 string name = System.IO.Path.GetFileNameWithoutExtension(filename);
                 string existingName = name + extensionn;
+                if (System.IO.File.Exists(Server.MapPath("~/images/" + existingName)))
+                    existingName = name + "_" + System.Guid.NewGuid().ToString("N") + extensionn;
                 var path = System.IO.Path.Combine(Server.MapPath("~/images"), existingName);
                 string kk = System.IO.Path.Combine("~/images/", existingName);
                 f.imageSrc = kk;
