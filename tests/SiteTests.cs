@@ -1,4 +1,6 @@
+using System.Diagnostics;
 using System.Net;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // Each test uses the site as a browser does, against the one that ./start.sh runs (127.0.0.1, port $PORT or 8080).
@@ -17,12 +19,12 @@ public class SiteTests
 
     static string PathOf(HttpResponseMessage response) => response.RequestMessage.RequestUri.AbsolutePath;
 
-    static async Task<(string Name, string Path)> SignUp(HttpClient browser, string fname = "Amna")
+    static async Task<(string Name, string Path)> SignUp(HttpClient browser, string fname = "Amna", string name = null)
     {
-        string name = Unique("user");
+        name ??= Unique("user");
         var response = await Post(browser, "/Home/signup2", ("fname", fname), ("lname", "Khan"), ("userName", name), ("password", "pw"),
             ("address", "Lahore"), ("phoneNo", "0300"), ("email", name + "@mail.pk"));
-        return (name, PathOf(response));
+        return (name, response.RequestMessage.RequestUri.PathAndQuery);
     }
 
     static async Task<string> CheckUserName(HttpClient browser, string name) =>
@@ -46,15 +48,15 @@ public class SiteTests
         return browser;
     }
 
-    // Posts the Add_Person or Add_Family form; the record's name is also its image's file name.
-    static async Task<string> Upload(HttpClient browser, string action, string extension)
+    // Posts the Add_Person or Add_Family form; the record's name is its image's content and, unless one is given, its file name.
+    static async Task<string> Upload(HttpClient browser, string action, string extension, string file = null)
     {
         string name = Unique("rec");
         var form = new MultipartFormDataContent();
         foreach (var (field, value) in new[] { ("name", name), ("color", "fair"), ("age", "7"), ("placeWF", "Park"), ("placeWM", "Bazaar"), ("gender", "Male"), ("detail", "near the gate") })
             form.Add(new StringContent(value), field);
-        form.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }), "file", name + extension);
-        await browser.PostAsync(action, form);
+        form.Add(new StringContent(name), "file", (file ?? name) + extension);
+        (await browser.PostAsync(action, form)).EnsureSuccessStatusCode();
         return name;
     }
 
@@ -88,7 +90,12 @@ public class SiteTests
     {
         var browser = Browser();
         var (name, path) = await SignUp(browser);
-        Assert.StartsWith("/Home/Login/", path);
+        Assert.Equal("/Home/Login", path);
+        var psql = Process.Start(new ProcessStartInfo("psql") { ArgumentList = { "-h", "127.0.0.1", "-U", "insaniyat", "-tAc",
+            $"SELECT password FROM dbo.\"User\" WHERE \"userName\" = '{name}'" }, RedirectStandardOutput = true, Environment = { ["PGPASSWORD"] = "insaniyat" } });
+        string stored = psql.StandardOutput.ReadToEnd().Trim();
+        Assert.NotEmpty(stored);
+        Assert.NotEqual("pw", stored);
         Assert.EndsWith("/Home/FindPerson_Login", PathOf(await Login(browser, name, "pw")));
     }
 
@@ -118,6 +125,11 @@ public class SiteTests
         Assert.DoesNotContain(person, await Get(user, "/Home/FindPerson_Login?searchbytime=" + Time(1)));
         Assert.Contains(family, await Get(user, "/Home/FindFamily_Login?searchbytime=" + Time(-1)));
         Assert.DoesNotContain(family, await Get(user, "/Home/FindFamily_Login?searchbytime=" + Time(1)));
+        foreach (string unreadable in new[] { "", DateTime.Now.ToString("yyyy-MM-dd") })
+        {
+            Assert.Contains(person, await Get(user, "/Home/FindPerson_Login?searchbytime=" + unreadable));
+            Assert.Contains(family, await Get(user, "/Home/FindFamily_Login?searchbytime=" + unreadable));
+        }
     }
 
     [Fact]
@@ -139,12 +151,28 @@ public class SiteTests
     public async Task AddPersonAndAddFamilyStoreTheRecordAndItsImage()
     {
         var (user, _) = await LoggedInUser();
-        string person = await Upload(user, "/Home/Add_Person", ".jpeg");
+        string person = await Upload(user, "/Home/Add_Person", ".JPEG");
         string family = await Upload(user, "/Home/Add_Family", ".png");
         Assert.Contains($"<td>{person}</td><td>fair</td><td>7</td><td>Park</td><td>Male</td>", await Get(user, "/Home/FindPerson_Login"));
         Assert.Contains($"<td>{family}</td><td>fair</td><td>Bazaar</td><td>Male</td>", await Get(user, "/Home/FindFamily_Login"));
-        Assert.Equal(new byte[] { 1, 2, 3 }, await user.GetByteArrayAsync($"/images/{person}.jpeg"));
-        Assert.Equal(new byte[] { 1, 2, 3 }, await user.GetByteArrayAsync($"/images/{family}.png"));
+        Assert.Equal(person, await Get(user, $"/images/{person}.JPEG"));
+        Assert.Equal(family, await Get(user, $"/images/{family}.png"));
+    }
+
+    [Fact]
+    public async Task UploadsOfOneFileNameKeepEachImage()
+    {
+        var (user, _) = await LoggedInUser();
+        string file = Unique("photo");
+        string first = await Upload(user, "/Home/Add_Person", ".jpg", file);
+        string second = await Upload(user, "/Home/Add_Person", ".jpg", file);
+        string family = await Upload(user, "/Home/Add_Family", ".jpg", file);
+        Assert.Equal(first, await Get(user, $"/images/{file}.jpg"));
+        foreach (var (record, list) in new[] { (second, "/Home/FindPerson_Login"), (family, "/Home/FindFamily_Login") })
+        {
+            string image = Regex.Match(await Get(user, list), $"<img src=\"([^\"]+)\" width=\"100\" /></a></td>\\s*<td>{record}<").Groups[1].Value;
+            Assert.Equal(record, await Get(user, image));
+        }
     }
 
     [Fact]
@@ -174,9 +202,23 @@ public class SiteTests
     public async Task AdminUpdatesTheProfile()
     {
         var admin = await Admin();
-        string fname = Unique("Site");
-        await Post(admin, "/Admin/update", ("fname", fname), ("lname", "Admin"), ("userName", "admin"), ("password", "admin"));
-        Assert.Contains($"value=\"{fname}\"", await Get(admin, "/Admin/update_profile"));
+        string fname = Unique("Site"), name = Unique("boss");
+        await Post(admin, "/Admin/update", ("fname", fname), ("lname", "Admin"), ("userName", name), ("password", "admin"));
+        string profile = await Get(admin, "/Admin/update_profile");
+        await Post(admin, "/Admin/update", ("fname", "Site"), ("lname", "Admin"), ("userName", "admin"), ("password", "admin"));
+        Assert.Contains($"value=\"{fname}\"", profile);
+        Assert.Contains($"value=\"{name}\"", profile);
+        Assert.DoesNotContain("value=\"admin\"", profile);
+    }
+
+    [Fact]
+    public async Task AdminPagesAreOnlyForTheLoggedInAdmin()
+    {
+        var (user, _) = await LoggedInUser();
+        var admin = await Admin();
+        await admin.GetAsync("/Home/LogOff");
+        foreach (var browser in new[] { Browser(), user, admin })
+            Assert.EndsWith("/Home/Login", PathOf(await browser.GetAsync("/Admin/Admin_index")));
     }
 
     [Fact]
@@ -204,6 +246,8 @@ public class SiteTests
         var (empty, path) = await SignUp(browser, fname: "");
         Assert.EndsWith("/Home/SignUp", path);
         Assert.Equal("\"0\"", await CheckUserName(browser, empty));
+        Assert.EndsWith("/Home/SignUp", (await SignUp(browser, name: name)).Path);
+        await Upload(browser, "/Home/Add_Person", ".jpg");
 
         await Login(browser, name, "pw");
         string text = await Upload(browser, "/Home/Add_Person", ".txt");
