@@ -19,7 +19,7 @@ fi
 sql() { runuser -u postgres -- psql -qtAc "$1"; }
 [ "$(sql "SELECT 1 FROM pg_roles WHERE rolname = 'insaniyat'")" = 1 ] || sql "CREATE ROLE insaniyat LOGIN PASSWORD 'insaniyat'"
 [ "$(sql "SELECT 1 FROM pg_database WHERE datname = 'insaniyat'")" = 1 ] || sql "CREATE DATABASE insaniyat OWNER insaniyat"
-PGPASSWORD=insaniyat PGOPTIONS="-c client_min_messages=warning" psql -q -h 127.0.0.1 -U insaniyat -d insaniyat -f src/Models/InsaniyatDB.sql
+PGPASSWORD=insaniyat PGOPTIONS="-c client_min_messages=warning" psql -q -h 127.0.0.1 -U insaniyat -d insaniyat -f src/MVC_Project/Models/InsaniyatDB.sql
 dotnet build src/MVC_Project -nologo -v q
 fastcgi-mono-server4 /applications=/:$web/ /socket=tcp:127.0.0.1:9000 > "$run/fastcgi.log" 2>&1 &
 echo $! > "$run/fastcgi.pid"

@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.AspNet.Identity.EntityFramework, which no registry here serves: only the members that
-// src/ASP.NET_MVC_Project/Models/IdentityModels.cs uses (nothing calls that template code at run time).
+// src/MVC_Project/Models/IdentityModels.cs uses (nothing calls that template code at run time).
 namespace Microsoft.AspNet.Identity.EntityFramework
 {
     using System.Data.Entity;
