@@ -79,8 +79,8 @@ namespace MVC_Project.Controllers
                 ViewBag.link1 = "FindPerson_Login";
 
             }
-            List<string> td = inter.getFamilyImages();
-            return View(td);
+            List<string> images = inter.getFamilyImages();
+            return View(images);
         }
         public ActionResult FindPerson()
         {
@@ -97,13 +97,12 @@ namespace MVC_Project.Controllers
                 ViewBag.detail = "/Home/Detail";
                 ViewBag.link1 = "FindFamily_Login";
             }
-            List<string> td = inter.getPeopleImages();
-            return View(td);
+            List<string> images = inter.getPeopleImages();
+            return View(images);
         }
 
         public ActionResult Login2(User u,string login)
         {
-            User user = new User();
             if (login == "Admin")
             {
                 try
@@ -221,10 +220,10 @@ namespace MVC_Project.Controllers
                     string[] ds = f[0].Split("-".ToCharArray());
                     string[] dss = f[1].Split(",".ToCharArray());
                     string k = ds[1] + "/" + ds[2] + "/" + ds[0] + " " + dss[0];
-                    System.DateTime vs = System.DateTime.Parse(k, System.Globalization.CultureInfo.InvariantCulture);
-                    List<FindPerson> lo = inter.searchByTimePerson(vs);
+                    System.DateTime dateTime = System.DateTime.Parse(k, System.Globalization.CultureInfo.InvariantCulture);
+                    List<FindPerson> found = inter.searchByTimePerson(dateTime);
 
-                    return View(lo);
+                    return View(found);
                 }
                 catch (System.IndexOutOfRangeException)
                 {
@@ -235,11 +234,10 @@ namespace MVC_Project.Controllers
             }
 
 
-            var userr = Session["userName"];
 
 
-                List<FindPerson> td = inter.getPeople();
-                return View(td);
+                List<FindPerson> people = inter.getPeople();
+                return View(people);
 
         }
         public ActionResult FindFamily_Login()
@@ -266,10 +264,10 @@ namespace MVC_Project.Controllers
                     string[] ds = f[0].Split("-".ToCharArray());
                     string[] dss = f[1].Split(",".ToCharArray());
                     string k = ds[1] + "/" + ds[2] + "/" + ds[0] + " " + dss[0];
-                    System.DateTime vs = System.DateTime.Parse(k, System.Globalization.CultureInfo.InvariantCulture);
-                    List<FindFamily> lo = inter.searchByTimeFamily(vs);
+                    System.DateTime dateTime = System.DateTime.Parse(k, System.Globalization.CultureInfo.InvariantCulture);
+                    List<FindFamily> found = inter.searchByTimeFamily(dateTime);
 
-                    return View(lo);
+                    return View(found);
                 }
                 catch (System.IndexOutOfRangeException)
                 {
@@ -278,11 +276,10 @@ namespace MVC_Project.Controllers
                 {
                 }
             }
-            var userr = Session["userName"];
 
 
-                List<FindFamily> td = inter.getFamily();
-                return View(td);
+                List<FindFamily> families = inter.getFamily();
+                return View(families);
 
         }
 
@@ -345,7 +342,7 @@ namespace MVC_Project.Controllers
 
             FindPerson p = new FindPerson();
             p.UID = inter.getID(session);
-            string[] extension = { ".Jpg", ".png", ".jpg", ".jpeg" };
+            string[] extensions = { ".Jpg", ".png", ".jpg", ".jpeg" };
 
             p.name = Request["name"].ToString();
             p.imageSrc = file.ToString();
@@ -357,16 +354,15 @@ namespace MVC_Project.Controllers
             p.dateTime = System.DateTime.Now;
 
             var filename = System.IO.Path.GetFileName(file.FileName);
-            string extensionn = System.IO.Path.GetExtension(file.FileName);
-            if (extension.Contains(extensionn.ToLower()))
+            string extension = System.IO.Path.GetExtension(file.FileName);
+            if (extensions.Contains(extension.ToLower()))
             {
                 string name = System.IO.Path.GetFileNameWithoutExtension(filename);
-                string existingName = name + extensionn;
+                string existingName = name + extension;
                 if (System.IO.File.Exists(Server.MapPath("~/images/" + existingName)))
-                    existingName = name + "_" + System.Guid.NewGuid().ToString("N") + extensionn;
+                    existingName = name + "_" + System.Guid.NewGuid().ToString("N") + extension;
                 var path = System.IO.Path.Combine(Server.MapPath("~/images"), existingName);
-                string kk = System.IO.Path.Combine("~/images/", existingName);
-                p.imageSrc = kk;
+                p.imageSrc = System.IO.Path.Combine("~/images/", existingName);
                 inter.save_Person(p);
                 file.SaveAs(path);
             }
@@ -389,7 +385,7 @@ namespace MVC_Project.Controllers
             if (session == null)
                 return RedirectToAction("Login", "Home");
             FindFamily f = new FindFamily();
-            string[] extension = { ".Jpg", ".png", ".jpg", ".jpeg" };
+            string[] extensions = { ".Jpg", ".png", ".jpg", ".jpeg" };
             
 
             f.UID = inter.getID(session);
@@ -402,16 +398,15 @@ namespace MVC_Project.Controllers
             f.dateTime = System.DateTime.Now;
 
 var filename = System.IO.Path.GetFileName(file.FileName);
-            string extensionn = System.IO.Path.GetExtension(file.FileName);
-            if (extension.Contains(extensionn.ToLower()))
+            string extension = System.IO.Path.GetExtension(file.FileName);
+            if (extensions.Contains(extension.ToLower()))
             {
                 string name = System.IO.Path.GetFileNameWithoutExtension(filename);
-                string existingName = name + extensionn;
+                string existingName = name + extension;
                 if (System.IO.File.Exists(Server.MapPath("~/images/" + existingName)))
-                    existingName = name + "_" + System.Guid.NewGuid().ToString("N") + extensionn;
+                    existingName = name + "_" + System.Guid.NewGuid().ToString("N") + extension;
                 var path = System.IO.Path.Combine(Server.MapPath("~/images"), existingName);
-                string kk = System.IO.Path.Combine("~/images/", existingName);
-                f.imageSrc = kk;
+                f.imageSrc = System.IO.Path.Combine("~/images/", existingName);
                 inter.save_Family(f);
                 file.SaveAs(path);
             }
