@@ -23,7 +23,7 @@ namespace MVC_Project.Models
         Details getOnePeopleF(string src);
         int getAdminId(string userName);
 
-        int getPersonId(string userName);
+        int getPersonId(string name);
         List<FindPerson> getPeople();
         List<FindFamily> getFamily();
         List<string> getPeopleImages();

@@ -107,10 +107,10 @@ namespace MVC_Project.Models
 
             return u.Id;
         }
-        public int getPersonId(string userName)
+        public int getPersonId(string name)
         {
             FindPerson u = new FindPerson();
-            u = db.FindPersons.First(x => x.name == userName);
+            u = db.FindPersons.First(x => x.name == name);
 
             return u.Id;
         }
